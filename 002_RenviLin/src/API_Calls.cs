@@ -1,0 +1,105 @@
+using Newtonsoft.Json;
+using RenviLin.Api_Wrapper;
+using System;
+using System.Threading.Tasks;
+using System.Windows;
+
+namespace RenviLin
+{
+    public class Api_Calls
+    {
+        protected static readonly string BaseUrl = "https://api.example/";
+
+        /// <summary>
+        /// Fire-and-forget: the caller gets no result, and any exception from the request is
+        /// swallowed here.
+        /// </summary>
+        public static async void Telegram(string text)
+        {
+            try
+            {
+                string responce = await GaltarelHttp.GetHtmlAsync(
+                    $"https://api.example/Telegram.php?text=" +
+                    $"{text}");
+            }
+            catch (Exception) { }
+        }
+
+        /// <summary>
+        /// Returns (true, the listed ExeVersion) once the update metadata is fetched, otherwise
+        /// (false, "").
+        /// </summary>
+        public static async Task<(bool, string)> CheckIfAppIsUptoDate(string AppName)
+        {
+            bool isFetched = await FetchAppInfo();
+            if (isFetched is true)
+            {
+                App app = GetFatchAppData(AppName);
+                (bool, string) tup = (true, app.ExeVersion);
+                return tup;
+            }
+            else
+            {
+                (bool, string) tup = (false, "");
+                return tup;
+            }
+        }
+
+        /// <summary>
+        /// Shows the prompt only when the listed version differs from AppVersion by exact string
+        /// comparison, so "1.0" and "1.0.0" count as different. Any exception ends quietly with no
+        /// prompt.
+        /// </summary>
+        public static async void CheckForUpdates(string AppName,string AppVersion)
+        {
+            try
+            {
+                bool isFetched = await FetchAppInfo();
+                if (isFetched is true)
+                {
+                    App app = GetFatchAppData(AppName);
+                    if (!(app.ExeVersion == AppVersion))
+                    {
+                        MessageBox.Show("Please Launch the ElroRo To Update Your App", AppName + " IS OUTDATED",
+                        MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    }
+                }
+            }
+            catch
+            {
+                return;
+            }
+        }
+
+        public static async Task<bool> FetchAppInfo()
+        {
+            // A null response returns false and leaves the previous Api_Statics.updateJsons
+            // unchanged.
+            string responce = await GaltarelHttp.GetHtmlAsync(Api_Calls.BaseUrl + "meta/Update");
+            if (responce != null)
+            {
+                Api_Statics.updateJsons = JsonConvert.DeserializeObject<UpdateJson>(responce);
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The first exact, case-sensitive name match wins. Returns null when no entry matches.
+        /// </summary>
+        public static App GetFatchAppData(string AppName)
+        {
+            foreach (App appitm in Api_Statics.AppsList)
+            {
+                if (appitm.Name == AppName)
+                {
+                    return appitm;
+                }
+            }
+            return null;
+        }
+    }
+}
