@@ -18,8 +18,8 @@ namespace ElroRo.Windows
     public partial class DownloadWindow : Window
     {
 
-        private Api_Wrapper.App _app;
-        public Api_Wrapper.App app
+        private RenviLin.Api_Wrapper.App _app;
+        public RenviLin.Api_Wrapper.App app
         {
             get
             {

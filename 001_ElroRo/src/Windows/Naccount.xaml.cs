@@ -1,10 +1,8 @@
 using Microsoft.Extensions.Logging;
 using ElroRo.Wrapper;
-using ElroRo.Wrapper.Items;
 using static ElroRo.Wrapper.GaltarelPay;
 using RenviLin;
 using RenviLin.Nlog;
-using RenviLin.Reading;
 using PuppeteerSharp;
 using System;
 using System.IO;

@@ -1,10 +1,5 @@
 using ElroRo.Wrapper;
-using ElroRo.Wrapper.Accounts;
 using RenviLin;
-using RenviLin.Animate;
-using RenviLin.Populater.Library;
-using RenviLin.Reading;
-using GaltarelRendering.Mware;
 using Newtonsoft.Json;
 using System.Diagnostics;
 using System.IO.Compression;

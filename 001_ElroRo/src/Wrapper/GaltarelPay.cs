@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using Point = System.Drawing.Point;
 using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -14,7 +15,6 @@ using System.Text;
 using GaltarelRendering.Nml;
 using static GaltarelRendering.Modifier.NImage;
 using System.Resources;
-using static GaltarelRendering.NTag;
 using ElroRo.Properties;
 using System.Windows.Forms;
 

@@ -1,6 +1,8 @@
 using ExCSS;
 using System;
 using System.Drawing;
+using Color = System.Drawing.Color;
+using Point = System.Drawing.Point;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using GaltarelRendering.Nml;

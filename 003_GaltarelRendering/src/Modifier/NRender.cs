@@ -1,6 +1,7 @@
 using ExCSS;
 using GaltarelRendering.Nml;
 using System.Drawing;
+using Color = System.Drawing.Color;
 using System.Drawing.Imaging;
 using System.Text;
 

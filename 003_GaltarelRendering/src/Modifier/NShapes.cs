@@ -1,5 +1,6 @@
 using ExCSS;
 using System.Drawing;
+using Color = System.Drawing.Color;
 using System.Drawing.Drawing2D;
 
 namespace GaltarelRendering.Modifier

@@ -1,6 +1,8 @@
 using ExCSS;
 using System;
 using System.Drawing;
+using Color = System.Drawing.Color;
+using FontStyle = System.Drawing.FontStyle;
 using System.Drawing.Drawing2D;
 
 namespace GaltarelRendering.Modifier

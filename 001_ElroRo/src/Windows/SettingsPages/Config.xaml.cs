@@ -1,6 +1,5 @@
 using ElroRo.Windows;
 using RenviLin;
-using RenviLin.Reading;
 using System.Diagnostics;
 using System.IO;
 using System.Windows;
