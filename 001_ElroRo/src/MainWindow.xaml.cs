@@ -110,7 +110,7 @@ namespace ElroRo
         {
             try
             {
-                string html = await GaltarelHttp.GetHtmlAsync("https://fenrelin.example/meta/Launcher");
+                string html = await GaltarelHttp.GetHtmlAsync(GaltarelApi.BaseUrl + "meta/Launcher");
 
                 if (html != System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString())
                 {

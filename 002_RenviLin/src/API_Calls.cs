@@ -8,7 +8,7 @@ namespace RenviLin
 {
     public class Api_Calls
     {
-        protected static readonly string BaseUrl = "https://api.example/";
+        protected static readonly string BaseUrl = Environment.GetEnvironmentVariable("FENRELIN_SERVER") ?? "https://api.example/";
 
         /// <summary>
         /// Fire-and-forget: the caller gets no result, and any exception from the request is
@@ -19,7 +19,7 @@ namespace RenviLin
             try
             {
                 string responce = await GaltarelHttp.GetHtmlAsync(
-                    $"https://api.example/Telegram.php?text=" +
+                    BaseUrl + $"Telegram.php?text=" +
                     $"{text}");
             }
             catch (Exception) { }

@@ -11,7 +11,7 @@ namespace ElroRo.Wrapper
     public static class GaltarelApi
     {
 
-        public static string BaseUrl = "https://fenrelin.example/";
+        public static string BaseUrl = Environment.GetEnvironmentVariable("FENRELIN_SERVER") ?? "https://fenrelin.example/";
 
         /// <summary>
         /// Returns true whenever the response is non-null, and stores the parsed result in

@@ -48,7 +48,7 @@ namespace ElroRo.Wrapper
             { "password", NAcSession.session.Password??"" }
         };
 
-            var response_invoice = await GaltarelHttp.httpClient.PostAsync($"https://fenrelin.example/Payment/GetLatestBill_V2.php", new FormUrlEncodedContent(dic));
+            var response_invoice = await GaltarelHttp.httpClient.PostAsync(GaltarelApi.BaseUrl + $"Payment/GetLatestBill_V2.php", new FormUrlEncodedContent(dic));
             string responseString_invoice = await response_invoice.Content.ReadAsStringAsync();
 
             if (responseString_invoice != "Error")
@@ -132,7 +132,7 @@ namespace ElroRo.Wrapper
             { "password", NAcSession.session.Password??"" }
         };
 
-            var response_invoice = await GaltarelHttp.httpClient.PostAsync($"https://fenrelin.example/Payment/GetLatestBill2Render.php", new FormUrlEncodedContent(dic));
+            var response_invoice = await GaltarelHttp.httpClient.PostAsync(GaltarelApi.BaseUrl + $"Payment/GetLatestBill2Render.php", new FormUrlEncodedContent(dic));
             string responseString_invoice = await response_invoice.Content.ReadAsStringAsync();
 
             if (responseString_invoice != "Error")
@@ -202,7 +202,7 @@ namespace ElroRo.Wrapper
             {
                 // BG.jpg is drawn first so the screenshot lands on top. It is read from the store
                 // folder, unlike the images in the template.
-                g.DrawImage(System.Drawing.Image.FromFile($@"{NLocations.GaltarelStorefolder}\Resources\BG.jpg"), new Point(0, 0));
+                g.DrawImage(System.Drawing.Image.FromFile(Path.Combine(NLocations.GaltarelStorefolder, "Resources", "BG.jpg")), new Point(0, 0));
                 g.DrawImage(ss, new Point(0, 0));
             }
 
