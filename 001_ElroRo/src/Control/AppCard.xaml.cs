@@ -307,10 +307,10 @@ namespace ElroRo.Control
                 }
                 // After a failure, the state is re-derived from the temp file. A matching hash
                 // gives Install and anything else gives Download.
-                if (File.Exists(RenviLin.NLocations.GaltarelStoreTempFolder + "\\" + Titles))
+                if (File.Exists(RenviLin.NLocations.GaltarelStoreTempFolder + "\\" + Titles + ".npkg"))
                 {
                     this.Dispatcher.Invoke(() => desc.Text = "Verifying files");
-                    string result = RenviLin.IO.GetHashSha256(RenviLin.NLocations.GaltarelStoreTempFolder + "\\" + Titles);            
+                    string result = RenviLin.IO.GetHashSha256(RenviLin.NLocations.GaltarelStoreTempFolder + "\\" + Titles + ".npkg");            
                     Console.WriteLine(app.Name + " : " + result);
                     // Only app.Hash is lowercased. The computed hash is compared exactly as
                     // returned.

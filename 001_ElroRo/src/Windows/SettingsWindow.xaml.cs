@@ -2,6 +2,7 @@ using ElroRo.Wrapper;
 using RenviLin;
 using Newtonsoft.Json;
 using System.Diagnostics;
+using System.IO;
 using System.IO.Compression;
 using System.Windows;
 using System.Windows.Controls;
@@ -30,9 +31,16 @@ namespace ElroRo.Windows
             ConfigView.Visibility = Visibility.Hidden;
         }
 
+        /// <summary>
+        /// Sends the signed-in user's name and the launcher's log to the vendor. The text is
+        /// escaped because Telegram puts it into the URL as it is.
+        /// </summary>
         private void ReportBug_Click(object sender, RoutedEventArgs e)
         {
-
+            string username = NAcSession.session?.Username ?? "";
+            string logs = File.Exists(Statics.LogsFile) ? File.ReadAllText(Statics.LogsFile) : "";
+            Api_Calls.Telegram(System.Uri.EscapeDataString("Bug Report From " + username + "\n" + logs));
+            MessageBox.Show("Bug Report Sent", "Report Bug", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

@@ -68,6 +68,14 @@ namespace ElroRo.Windows.SettingsPages
 
         private void ShowLogs_Btn_Click(object sender, RoutedEventArgs e)
         {
+            try
+            {
+                Process.Start(Statics.LogsFile);
+            }
+            catch
+            {
+                MessageBox.Show("Error Cant Access Logs");
+            }
         }
 
         private void OpenAppData_Btn_Click(object sender, RoutedEventArgs e)
