@@ -128,6 +128,17 @@ namespace Tests
                 Assert.False(File.Exists(file));
             }
 
+            using (var closed = new HttpClientWithProgress(GaltarelApi.BaseUrl + app.InstallerUrl, file, NLocations.GaltarelStoreTempFolder, CancellationToken.None))
+            {
+                // As DownloadWindow.Window_Closing does mid-transfer.
+                closed.ProgressChanged += (size, bytes, percent, average, speed) =>
+                {
+                    closed.CancelPendingRequests();
+                    closed.Dispose();
+                };
+                await Assert.ThrowsAsync<TaskCanceledException>(() => closed.StartDownloadAsync());
+            }
+
             using (var missing = new HttpClientWithProgress(GaltarelApi.BaseUrl + "apps/none.npkg", file, NLocations.GaltarelStoreTempFolder, CancellationToken.None))
             {
                 await Assert.ThrowsAsync<HttpRequestException>(() => missing.StartDownloadAsync());

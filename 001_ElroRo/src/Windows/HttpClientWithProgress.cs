@@ -29,25 +29,37 @@ namespace ElroRo.Windows
         }
 
         /// <summary>
-        /// Throws HttpRequestException for a failed status. A cancellation during the transfer
-        /// stops it and returns, leaving the unfinished file for CleanUnfinishedDownload.
+        /// Throws HttpRequestException for a failed status. Any cancellation, through
+        /// CancelPendingRequests (with or without Dispose after it) or the caller's token, stops
+        /// the transfer and throws TaskCanceledException, leaving the unfinished file for
+        /// CleanUnfinishedDownload.
         /// </summary>
         public async Task StartDownloadAsync()
         {
+            // Taken once: the window may dispose this object while the download still runs.
+            CancellationToken token = _cancellation.Token;
             Directory.CreateDirectory(_folder);
-            using (var response = await _httpClient.GetAsync(_downloadUrl, HttpCompletionOption.ResponseHeadersRead, _cancellation.Token))
+            try
             {
-                response.EnsureSuccessStatusCode();
-                long? totalSize = response.Content.Headers.ContentLength;
-                using (var contentStream = await response.Content.ReadAsStreamAsync())
-                using (var fileStream = new FileStream(_destinationFilePath, FileMode.Create, FileAccess.Write))
+                using (var response = await _httpClient.GetAsync(_downloadUrl, HttpCompletionOption.ResponseHeadersRead, token))
                 {
-                    await CopyWithProgressAsync(totalSize, contentStream, fileStream);
+                    response.EnsureSuccessStatusCode();
+                    long? totalSize = response.Content.Headers.ContentLength;
+                    using (var contentStream = await response.Content.ReadAsStreamAsync())
+                    using (var fileStream = new FileStream(_destinationFilePath, FileMode.Create, FileAccess.Write))
+                    {
+                        await CopyWithProgressAsync(totalSize, contentStream, fileStream, token);
+                    }
                 }
+                token.ThrowIfCancellationRequested();
+            }
+            catch (Exception e) when (token.IsCancellationRequested && !(e is TaskCanceledException))
+            {
+                throw new TaskCanceledException("The download was cancelled.", e);
             }
         }
 
-        private async Task CopyWithProgressAsync(long? totalSize, Stream contentStream, Stream fileStream)
+        private async Task CopyWithProgressAsync(long? totalSize, Stream contentStream, Stream fileStream, CancellationToken token)
         {
             var buffer = new byte[8192];
             long totalRead = 0;
@@ -55,7 +67,7 @@ namespace ElroRo.Windows
             var sinceStart = Stopwatch.StartNew();
             var sinceStretch = Stopwatch.StartNew();
             int read;
-            while (!_cancellation.IsCancellationRequested && (read = await contentStream.ReadAsync(buffer, 0, buffer.Length)) > 0)
+            while (!token.IsCancellationRequested && (read = await contentStream.ReadAsync(buffer, 0, buffer.Length)) > 0)
             {
                 await fileStream.WriteAsync(buffer, 0, read);
                 totalRead += read;
