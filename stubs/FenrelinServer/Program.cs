@@ -8,6 +8,8 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Security.Cryptography;
 using System.Text;
 using System.Web;
@@ -51,6 +53,13 @@ namespace FenrelinServer
                 {
                     Answer(context, Uri.UnescapeDataString(context.Request.Url.AbsolutePath.Substring(root.Length)));
                 }
+                catch (ObjectDisposedException e)
+                {
+                    // Mono's listener answers a POST without Content-Length with 411 itself and
+                    // closes the response before handing it on; it is left as it is.
+                    Console.WriteLine(e.Message);
+                    continue;
+                }
                 catch (Exception e)
                 {
                     Console.WriteLine(e);
@@ -61,8 +70,8 @@ namespace FenrelinServer
         }
 
         /// <summary>
-        /// Reads every app's app.json, zips its files/ folder into a package whose entries sit
-        /// under the app's name, and fills in Icon, InstallerUrl and Hash.
+        /// Reads every app's app.json, zips its files/ folder and its program into a package whose
+        /// entries sit under the app's name, and fills in Icon, InstallerUrl and Hash.
         /// </summary>
         private static void LoadApps()
         {
@@ -70,7 +79,8 @@ namespace FenrelinServer
             {
                 var app = JObject.Parse(File.ReadAllText(Path.Combine(folder, "app.json")));
                 string name = (string)app["Name"];
-                byte[] package = Zip(Path.Combine(folder, "files"), name);
+                string program = MakeProgram((string)app["ExeName"], (string)app["ExeVersion"]);
+                byte[] package = Zip(Directory.GetFiles(Path.Combine(folder, "files")).Append(program), name);
                 packages["apps/" + name + "/" + name + ".npkg"] = package;
                 app["Icon"] = "apps/" + name + "/" + name + ".png";
                 app["InstallerUrl"] = "apps/" + name + "/" + name + ".npkg";
@@ -82,13 +92,35 @@ namespace FenrelinServer
             }
         }
 
-        private static byte[] Zip(string folder, string name)
+        /// <summary>
+        /// Makes the app's program in a temporary folder: a .NET exe named exeName that starts and
+        /// exits, and whose file version is version.
+        /// </summary>
+        private static string MakeProgram(string exeName, string version)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "FenrelinServer", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var name = new AssemblyName(Path.GetFileNameWithoutExtension(exeName)) { Version = new Version(version) };
+            AssemblyBuilder assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(name, AssemblyBuilderAccess.Save, folder);
+            assembly.SetCustomAttribute(new CustomAttributeBuilder(typeof(AssemblyFileVersionAttribute).GetConstructor(new[] { typeof(string) }), new object[] { version }));
+            assembly.DefineVersionInfoResource();
+            ModuleBuilder module = assembly.DefineDynamicModule(name.Name, exeName);
+            TypeBuilder type = module.DefineType("Program", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+            MethodBuilder main = type.DefineMethod("Main", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes);
+            main.GetILGenerator().Emit(OpCodes.Ret);
+            type.CreateType();
+            assembly.SetEntryPoint(main, PEFileKinds.WindowApplication);
+            assembly.Save(exeName);
+            return Path.Combine(folder, exeName);
+        }
+
+        private static byte[] Zip(IEnumerable<string> files, string name)
         {
             using (var memory = new MemoryStream())
             {
                 using (var zip = new ZipArchive(memory, ZipArchiveMode.Create))
                 {
-                    foreach (string file in Directory.GetFiles(folder).OrderBy(f => f))
+                    foreach (string file in files.OrderBy(Path.GetFileName))
                     {
                         var entry = zip.CreateEntry(name + "/" + Path.GetFileName(file));
                         using (var stream = entry.Open())
