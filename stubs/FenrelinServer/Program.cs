@@ -81,6 +81,7 @@ namespace FenrelinServer
                 string name = (string)app["Name"];
                 string program = MakeProgram((string)app["ExeName"], (string)app["ExeVersion"]);
                 byte[] package = Zip(Directory.GetFiles(Path.Combine(folder, "files")).Append(program), name);
+                Directory.Delete(Path.GetDirectoryName(program), true);
                 packages["apps/" + name + "/" + name + ".npkg"] = package;
                 app["Icon"] = "apps/" + name + "/" + name + ".png";
                 app["InstallerUrl"] = "apps/" + name + "/" + name + ".npkg";
