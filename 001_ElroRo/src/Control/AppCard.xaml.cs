@@ -203,11 +203,11 @@ namespace ElroRo.Control
         /// Errors while checking are swallowed, so the card still shows its title, version and
         /// description.
         /// </summary>
-        private void UserControl_Loaded(object sender, RoutedEventArgs e)
+        private async void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             try
             {
-                CheckForInstall();
+                await CheckForInstall();
             }
             catch { }
 
@@ -297,6 +297,10 @@ namespace ElroRo.Control
                     }
 
                 }
+                else
+                {
+                    this.Dispatcher.Invoke(() => { downloadbtn.Content = "Installed"; State = RenviLin.Api_Wrapper.State.Installed; });
+                }
             }
             catch (Exception ex)
             {
@@ -304,6 +308,10 @@ namespace ElroRo.Control
                 if (ex.Message.Contains("because it is being used by another process."))
                 {
                     MessageBox.Show("Cant Update Apps While Its Open. Please Close It And Try Again", "being used by another process", MessageBoxButton.OK, MessageBoxImage.Hand);
+                }
+                else
+                {
+                    MessageBox.Show(ex.Message, "Install Failed", MessageBoxButton.OK, MessageBoxImage.Hand);
                 }
                 // After a failure, the state is re-derived from the temp file. A matching hash
                 // gives Install and anything else gives Download.
@@ -335,7 +343,7 @@ namespace ElroRo.Control
         /// Checks run in this order: licence, then installed exe and version, then temp package. An
         /// unlicensed app always becomes Buy.
         /// </summary>
-        private async void CheckForInstall()
+        private async Task CheckForInstall()
         {
             galtarelApp = ElroRo.Wrapper.NAcSession.session.GaltarelApps.Find(x => x.Appname == app.Name);
             string temppath = RenviLin.NLocations.GaltarelStoreTempFolder + "\\" + Titles + ".npkg";
@@ -393,10 +401,13 @@ namespace ElroRo.Control
                         else
                         {
                             desc.Text = app.Desc;
-                            downloadbtn.Content = "Download"; State = RenviLin.Api_Wrapper.State.Download;
+                            if (State != RenviLin.Api_Wrapper.State.Update)
+                            {
+                                downloadbtn.Content = "Download"; State = RenviLin.Api_Wrapper.State.Download;
+                            }
                         }
                     }
-                    else
+                    else if (State != RenviLin.Api_Wrapper.State.Update)
                     {
                         downloadbtn.Content = "Download"; State = RenviLin.Api_Wrapper.State.Download;
                     }

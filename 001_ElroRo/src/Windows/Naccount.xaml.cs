@@ -82,6 +82,7 @@ namespace ElroRo.Windows
                 return;
             }
             MessageBox.Show("Telvovex Juice Is Require To Use This Feature. \nPlease Install Telvovex Juice To Enable This Feature", "Telvovex Juice Missing!", MessageBoxButton.OK, MessageBoxImage.Error);
+            ExportBtn.IsEnabled = true;
 
 
         }

@@ -92,10 +92,11 @@ namespace ElroRo.Wrapper
 
         private static void SetIconVersion(string version, string path)
         {
-            var file = TagLib.File.Create(path);
-
-            file.Tag.Title = version;
-            file.Save();
+            using (var file = TagLib.File.Create(path))
+            {
+                file.Tag.Title = version;
+                file.Save();
+            }
         }
 
         /// <summary>

@@ -21,8 +21,8 @@ namespace ElroRo.Wrapper
 
         private static async Task StartLogin()
         {
-            // Both blocks below always run. The second one re-checks the session, overwrites the
-            // first block's message, and can trigger OnLogin a second time.
+            // An active session triggers OnLogin once and returns. Otherwise the second block
+            // re-checks the session and overwrites the first block's message.
             if (await NAcSession.TryAutoLogin())
             {
                 if (NAcSession.session.IsActive)
@@ -30,6 +30,7 @@ namespace ElroRo.Wrapper
                     MainWindow.main.UpdateNotification = "Hello " + NAcSession.session.Username;
                     // This assignment runs OnLogin through the dispatcher.
                     MainWindow.main._onlogin = 0;
+                    return;
                 }
                 else
                 {

@@ -40,6 +40,10 @@ namespace ElroRo.Windows.SettingsPages
             Wrapper.NAcSession.session = null;
             Logout.Visibility = Visibility.Collapsed;
             LoginView.Visibility = Visibility.Visible;
+            UsernameText.IsEnabled = true;
+            PasswordTxt.IsEnabled = true;
+            Login.Content = "Login";
+            Login.IsEnabled = true;
         }
 
         private void Login_Click(object sender, RoutedEventArgs e)
@@ -51,8 +55,8 @@ namespace ElroRo.Windows.SettingsPages
         }
         /// <summary>
         /// All inputs stay disabled for the whole attempt, so the stored username and pass can't
-        /// change mid-login. They are re-enabled only on failure, because success switches to the
-        /// profile view.
+        /// change mid-login. They are re-enabled on failure here, and after a success by the logout
+        /// that brings the form back.
         /// </summary>
         private async void Login_DoWork()
         {
