@@ -5,6 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
@@ -81,6 +82,20 @@ namespace Tests
             Assert.Null(Api_Calls.GetFatchAppData("NoSuchApp"));
 
             Assert.Equal((true, first.ExeVersion), await Api_Calls.CheckIfAppIsUptoDate(first.Name));
+            Assert.Equal((false, ""), await Api_Calls.CheckIfAppIsUptoDate("NoSuchApp"));
+
+            // A server that answers 404 for the metadata.
+            FieldInfo baseUrl = typeof(Api_Calls).GetField("BaseUrl", BindingFlags.NonPublic | BindingFlags.Static);
+            object served = baseUrl.GetValue(null);
+            baseUrl.SetValue(null, served + "none/");
+            try
+            {
+                Assert.Equal((false, ""), await Api_Calls.CheckIfAppIsUptoDate(first.Name));
+            }
+            finally
+            {
+                baseUrl.SetValue(null, served);
+            }
         }
 
         [Fact]
@@ -205,6 +220,12 @@ namespace Tests
             await GaltarelHttp.DownloadImage(GaltarelApi.BaseUrl + "meta/Launcher", saved);
             Assert.Equal("1.0.0.0", File.ReadAllText(saved));
             File.Delete(saved);
+
+            string folder = Path.GetTempPath();
+            string image = new GaltarelHttp().ImageDownload(GaltarelApi.BaseUrl + "meta/Launcher?v=2", folder);
+            Assert.Equal(Path.Combine(folder, "Launcher"), image);
+            Assert.Equal("1.0.0.0", File.ReadAllText(image));
+            File.Delete(image);
         }
     }
 }

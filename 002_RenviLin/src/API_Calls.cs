@@ -20,14 +20,14 @@ namespace RenviLin
             {
                 string responce = await GaltarelHttp.GetHtmlAsync(
                     BaseUrl + $"Telegram.php?text=" +
-                    $"{text}");
+                    $"{Uri.EscapeDataString(text)}");
             }
             catch (Exception) { }
         }
 
         /// <summary>
-        /// Returns (true, the listed ExeVersion) once the update metadata is fetched, otherwise
-        /// (false, "").
+        /// Returns (true, the listed ExeVersion) once the update metadata is fetched and lists
+        /// AppName, otherwise (false, "").
         /// </summary>
         public static async Task<(bool, string)> CheckIfAppIsUptoDate(string AppName)
         {
@@ -35,7 +35,7 @@ namespace RenviLin
             if (isFetched is true)
             {
                 App app = GetFatchAppData(AppName);
-                (bool, string) tup = (true, app.ExeVersion);
+                (bool, string) tup = app != null ? (true, app.ExeVersion) : (false, "");
                 return tup;
             }
             else
@@ -73,9 +73,17 @@ namespace RenviLin
 
         public static async Task<bool> FetchAppInfo()
         {
-            // A null response returns false and leaves the previous Api_Statics.updateJsons
-            // unchanged.
-            string responce = await GaltarelHttp.GetHtmlAsync(Api_Calls.BaseUrl + "meta/Update");
+            // A failed request or a null response returns false and leaves the previous
+            // Api_Statics.updateJsons unchanged.
+            string responce;
+            try
+            {
+                responce = await GaltarelHttp.GetHtmlAsync(Api_Calls.BaseUrl + "meta/Update");
+            }
+            catch (System.Net.Http.HttpRequestException)
+            {
+                responce = null;
+            }
             if (responce != null)
             {
                 Api_Statics.updateJsons = JsonConvert.DeserializeObject<UpdateJson>(responce);

@@ -35,12 +35,14 @@ namespace RenviLin
         {
             try
             {
-                Ping myPing = new Ping();
-                byte[] buffer = new byte[32];
-                int timeout = 1000;
-                PingOptions pingOptions = new PingOptions();
-                PingReply reply = myPing.Send(host, timeout, buffer, pingOptions);
-                return reply.Status == IPStatus.Success;
+                using (Ping myPing = new Ping())
+                {
+                    byte[] buffer = new byte[32];
+                    int timeout = 1000;
+                    PingOptions pingOptions = new PingOptions();
+                    PingReply reply = myPing.Send(host, timeout, buffer, pingOptions);
+                    return reply.Status == IPStatus.Success;
+                }
             }
             catch
             {

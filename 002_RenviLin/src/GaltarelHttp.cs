@@ -57,7 +57,7 @@ namespace RenviLin
 
             var _WebResponse = ((HttpWebRequest)WebRequest.Create(imageUrl)).GetResponse();
             Stream _WebStream = _WebResponse.GetResponseStream();
-            string _Filename = Path.GetFileName(imageUrl);
+            string _Filename = Path.GetFileName(imageUrl.Split('?', '#')[0]);
 
             byte[] imageBytes;
 

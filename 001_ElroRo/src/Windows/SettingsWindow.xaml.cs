@@ -32,14 +32,13 @@ namespace ElroRo.Windows
         }
 
         /// <summary>
-        /// Sends the signed-in user's name and the launcher's log to the vendor. The text is
-        /// escaped because Telegram puts it into the URL as it is.
+        /// Sends the signed-in user's name and the launcher's log to the vendor.
         /// </summary>
         private void ReportBug_Click(object sender, RoutedEventArgs e)
         {
             string username = NAcSession.session?.Username ?? "";
             string logs = File.Exists(Statics.LogsFile) ? File.ReadAllText(Statics.LogsFile) : "";
-            Api_Calls.Telegram(System.Uri.EscapeDataString("Bug Report From " + username + "\n" + logs));
+            Api_Calls.Telegram("Bug Report From " + username + "\n" + logs);
             MessageBox.Show("Bug Report Sent", "Report Bug", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
