@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using GaltarelRendering;
 using GaltarelRendering.Modifier;
 using GaltarelRendering.Nml;
@@ -15,7 +16,8 @@ namespace Tests
             ".canvas { width: 200px; height: 100px; background-color: 102030; }\n" +
             ".box { width: 50px; height: 40px; left: 10px; top: 20px; background: FF0000; }\n" +
             ".logo { width: 8px; height: 8px; left: 150px; top: 60px; }\n" +
-            ".label { width: 100px; height: 20px; left: 80px; top: 5px; font-family: Arial; font-size: 12px; color: FFFFFF; }";
+            ".label { width: 100px; height: 20px; left: 80px; top: 5px; font-family: Arial; font-size: 12px; color: FFFFFF; }\n" +
+            ".turned { width: 8px; height: 8px; left: 180px; top: 10px; transform: rotate(90); }";
 
         private static NMLData Parse()
         {
@@ -47,9 +49,11 @@ namespace Tests
             script.DRAWBOX(1);
             script.DRAWIMG(logo, 2);
             script.DRAWTXT("Total", 3);
+            script.DRAWIMG(logo, 4);
             var data = Parse();
 
             new NMLPhaser2().StringReader(script.String, data);
+            Assert.Equal(new[] { 0, 1, 2, 3 }, data.Layer.Select(layer => layer.LayerNo));
             Bitmap result = NRender.Render(data, Canvas(data));
 
             Assert.Equal(new Size(200, 100), result.Size);
@@ -58,6 +62,8 @@ namespace Tests
             AssertColor(Color.FromArgb(255, 0, 0), result.GetPixel(59, 59));
             AssertColor(Color.FromArgb(0x10, 0x20, 0x30), result.GetPixel(60, 60));
             AssertColor(Color.FromArgb(0, 255, 0), result.GetPixel(153, 63));
+            // Turned about its centre, the square still fills its box.
+            AssertColor(Color.FromArgb(0, 255, 0), result.GetPixel(186, 11));
             Assert.True(File.Exists("Export.jpg"));
         }
 
@@ -66,7 +72,7 @@ namespace Tests
         {
             var data = Parse();
             var phaser = new NMLPhaser2();
-            Assert.ThrowsAny<ArgumentOutOfRangeException>(() => phaser.StringReader("DRAWBOX(4)\n", data));
+            Assert.ThrowsAny<ArgumentOutOfRangeException>(() => phaser.StringReader("DRAWBOX(5)\n", data));
 
             phaser.StringReader("DRAWBOX(1)\nDRAWTXT(A,3)\n", data);
             phaser.StringReader("DRAWTXT(B,3)\r\n", data);

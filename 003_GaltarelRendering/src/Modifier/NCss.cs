@@ -29,12 +29,13 @@ namespace GaltarelRendering.Modifier
 
         /// <summary>
         /// Splits on spaces, so there must be no spaces inside the parentheses. Values must be
-        /// plain numbers: rotate(45) parses, rotate(45deg) throws FormatException. Any factor that
-        /// is not given stays 0. double.Parse follows the current culture.
+        /// plain numbers: rotate(45) parses, rotate(45deg) throws FormatException. A scale factor
+        /// that is not given stays 1, and a missing rotate 0. double.Parse follows the current
+        /// culture.
         /// </summary>
         public static Transform Transform(this string input)
         {
-            var transform = new Transform();
+            var transform = new Transform { scaleX = 1, scaleY = 1 };
             foreach(var value in input.Split(' '))
             {
                 if(value.Contains("scaleX"))

@@ -37,7 +37,7 @@ namespace GaltarelRendering.Modifier
                     g.DrawImage(image, 0, 0, newWidth, newHeight);
                 };
 
-                return (Image)bmp.Clone();
+                return bmp;
             }
             catch 
             {
@@ -74,6 +74,7 @@ namespace GaltarelRendering.Modifier
                     // If Scale returned null, this throws and the method returns null as well.
                     g.DrawImage(bitmap, 0, 0, rect, GraphicsUnit.Pixel);
                 };
+                bitmap.Dispose();
 
                 return result;
             }
@@ -94,6 +95,7 @@ namespace GaltarelRendering.Modifier
             {
                 gfx.TranslateTransform(bitmap.Width / 2f, bitmap.Height / 2f);
                 gfx.RotateTransform((float)angle);
+                gfx.TranslateTransform(-bitmap.Width / 2f, -bitmap.Height / 2f);
                 gfx.DrawImage(bitmap, new Point(0, 0));
             }
              return canvas;
@@ -132,15 +134,15 @@ namespace GaltarelRendering.Modifier
                 {
                     var rectangle = new RectangleF(0, 0, NCss.IntCleaner(style.Style.Width), NCss.IntCleaner(style.Style.Height));
 
-                    var pen = new Pen(NColor.HexToColor(style.Style.BorderColor),NCss.IntCleaner(style.Style.BorderWidth));
-
+                    using (var pen = new Pen(NColor.HexToColor(style.Style.BorderColor),NCss.IntCleaner(style.Style.BorderWidth)))
                     image.DrawRectangle(pen, Rectangle.Round(rectangle));
                 }
             }
             if(style.Style.Opacity != "")
             {
                 // float.Parse follows the current culture; a value from 0 to 1 scales alpha.
-                bitmap = SetOpacity(bitmap, float.Parse(style.Style.Opacity));
+                using (var opaque = bitmap)
+                bitmap = SetOpacity(opaque, float.Parse(style.Style.Opacity));
             }
             return bitmap;
         }
@@ -162,6 +164,7 @@ namespace GaltarelRendering.Modifier
                 Rectangle rec = new Rectangle(0, 0, output_bm.Width, output_bm.Height);
 
                 gr.DrawImage(input_bm, rec, 0, 0, input_bm.Width, input_bm.Height, GraphicsUnit.Pixel, attribute);
+                attribute.Dispose();
             }
             return output_bm;
             

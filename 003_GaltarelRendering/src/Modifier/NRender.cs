@@ -66,6 +66,7 @@ namespace GaltarelRendering.Modifier
                     }
                     MaxHeight = (height - img.Height);
                     Top = Top + img.Height;
+                    img.Dispose();
                 }
                 else
                 {
@@ -113,6 +114,7 @@ namespace GaltarelRendering.Modifier
         {
             // CreateImage also writes a BASEIMG line to the console.
             var img = NImage.CreateImage(Color.Transparent,NCss.IntCleaner(shapeBox.CubeLayer.CubeCss.Style.Height), NCss.IntCleaner(shapeBox.CubeLayer.CubeCss.Style.Width));
+            img.Dispose();
             // A non-empty Background goes to DrawBox, which reads it as a single hex colour.
             if (shapeBox.CubeLayer.CubeCss.Style.Background == "")
             {
@@ -130,7 +132,8 @@ namespace GaltarelRendering.Modifier
         public static (Image, float, float) DrawImageLayer(ImageLayer img)
         {
             // ImageLayer.img opens the file at this point, once per render of the layer.
-            return ( NImage.DrawImage(img.img, img.ImageCss),NCss.IntCleaner(img.ImageCss.Style.Left), NCss.IntCleaner(img.ImageCss.Style.Top));
+            using (var source = img.img)
+            return ( NImage.DrawImage(source, img.ImageCss),NCss.IntCleaner(img.ImageCss.Style.Left), NCss.IntCleaner(img.ImageCss.Style.Top));
         }
         private static Bitmap ErrorImg()
         {

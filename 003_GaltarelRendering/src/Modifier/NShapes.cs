@@ -20,10 +20,10 @@ namespace GaltarelRendering.Modifier
                 var brush = new SolidBrush(NColor.HexToColor(style.Style.Background));
                 var rectangle = new Rectangle(0, 0, NCss.IntCleaner(style.Style.Width), NCss.IntCleaner(style.Style.Height));
                 image.FillRectangle(brush, rectangle);
+                brush.Dispose();
                 if (style.Style.Border == "solid")
                 {
-                    var pen = new Pen(NColor.HexToColor(style.Style.BorderColor, 255), NCss.IntCleaner(style.Style.BorderWidth));
-
+                    using (var pen = new Pen(NColor.HexToColor(style.Style.BorderColor, 255), NCss.IntCleaner(style.Style.BorderWidth)))
                     image.DrawRectangle(pen, rectangle);
                 }
             }
@@ -45,12 +45,12 @@ namespace GaltarelRendering.Modifier
                 var brush = new LinearGradientBrush(rectangle, NColor.HexToColor(Color1, style.Style.Opacity.OpacityCalc()), NColor.HexToColor(Color2, style.Style.Opacity.OpacityCalc()), LinearGradientMode.Horizontal);
 
                 image.FillRectangle(brush, rectangle);
+                brush.Dispose();
                 // The border is drawn after the fill so it stays on top, and always at full alpha
                 // whatever the box opacity.
                 if (style.Style.Border == "solid")
                 {
-                    var pen = new Pen(NColor.HexToColor(style.Style.BorderColor), NCss.IntCleaner(style.Style.BorderWidth));
-
+                    using (var pen = new Pen(NColor.HexToColor(style.Style.BorderColor), NCss.IntCleaner(style.Style.BorderWidth)))
                     image.DrawRectangle(pen, rectangle);
                 }
             }

@@ -27,9 +27,8 @@ namespace GaltarelRendering.Modifier
             }
 
             //Creates a new font family by takign text 2 draws font name and font size and setting the normal style.
-            var font = new Font(FontName, FontSize, fontStyle, GraphicsUnit.Pixel);
-            var brush = new SolidBrush(NColor.HexToColor(color));
-
+            using (var font = new Font(FontName, FontSize, fontStyle, GraphicsUnit.Pixel))
+            using (var brush = new SolidBrush(NColor.HexToColor(color)))
             using (var image = Graphics.FromImage(bitmap))
             {
                 //Creates a pen for theoratical modifications later on, this pen is used to draw a rectangle around the string object for testing.
@@ -46,6 +45,7 @@ namespace GaltarelRendering.Modifier
                 image.DrawString(Text, font,brush, rectangle);
                 //Draws the surounding rectangle for testing.
                 image.DrawRectangle(pen, Rectangle.Round(rectangle));
+                pen.Dispose();
             };
             return bitmap;
         }
@@ -72,17 +72,21 @@ namespace GaltarelRendering.Modifier
             // regular.
             if (style.Style.FontStyle == "italic" && style.Style.FontWeight == "bold")
             {
+                font.Dispose();
                 font = new Font(style.Style.FontFamily, FontSize, FontStyle.Bold | FontStyle.Italic, GraphicsUnit.Pixel);
             }else if (style.Style.FontStyle == "italic")
             {
+                font.Dispose();
                 font = new Font(style.Style.FontFamily, FontSize,FontStyle.Italic, GraphicsUnit.Pixel);
             }else if(style.Style.FontWeight == "bold")
             {
+                font.Dispose();
                 font = new Font(style.Style.FontFamily, FontSize, FontStyle.Bold, GraphicsUnit.Pixel);
             }
 
             
 
+            using (font)
             using (var image = Graphics.FromImage(bitmap))
             {
                 
@@ -99,6 +103,7 @@ namespace GaltarelRendering.Modifier
                     image.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
 
                     image.DrawString(Text, font, brush2, rectangle);
+                    brush2.Dispose();
                 }
                 else
                 {
@@ -111,12 +116,13 @@ namespace GaltarelRendering.Modifier
                     
                     
                     image.DrawString(Text, font, brush, rectangle);
+                    brush.Dispose();
                 }
 
                 // The border is drawn last, over the text.
                 if (style.Style.Border == "solid")
                 {
-                    var pen = new Pen(NColor.HexToColor(style.Style.BorderColor), NCss.IntCleaner(style.Style.BorderWidth));
+                    using (var pen = new Pen(NColor.HexToColor(style.Style.BorderColor), NCss.IntCleaner(style.Style.BorderWidth)))
                     image.DrawRectangle(pen, Rectangle.Round(rectangle));
                 }
                 

@@ -72,7 +72,7 @@ namespace GaltarelRendering.Nml
                                 }
                             }
                         };
-                        number = 1;
+                        number++;
                         data.Layer.Add(layer1);
                         break;
                     case "DRAWTXT":
@@ -89,7 +89,7 @@ namespace GaltarelRendering.Nml
                                 TextCss = data.Css.StyleRules.ElementAt(DRawtxt[1].IntCleaner()) as StyleRule
                             }
                         };
-                        number = 1;
+                        number++;
                         data.Layer.Add(layer2);
                         break;
                     case "DRAWIMG":
@@ -107,7 +107,7 @@ namespace GaltarelRendering.Nml
 
                         };
 
-                        number = 1;
+                        number++;
                         data.Layer.Add(layer);
                         break;
                 }
