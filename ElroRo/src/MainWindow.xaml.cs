@@ -166,7 +166,7 @@ namespace ElroRo
                 try
                 {
                     // This clears the previous list so a repeated login does not show stale cards.
-                    MainWindow.main.obama.ClearValue(ItemsControl.ItemsSourceProperty);
+                    MainWindow.main.AppsGrid.ClearValue(ItemsControl.ItemsSourceProperty);
                 }
                 catch { }
                 try
@@ -199,9 +199,9 @@ namespace ElroRo
 
                     // The progress bar is removed only after every icon has been resolved.
                     MainWindow.main.loadinganimation.Children.Clear();
-                    MainWindow.main.obama.ItemsSource = appCardList;
-                    MainWindow.main.obama.OverridesDefaultStyle = true;
-                    MainWindow.main.obama.ItemContainerStyle = new Style()
+                    MainWindow.main.AppsGrid.ItemsSource = appCardList;
+                    MainWindow.main.AppsGrid.OverridesDefaultStyle = true;
+                    MainWindow.main.AppsGrid.ItemContainerStyle = new Style()
                     {
                         Setters =
                         {

@@ -69,7 +69,7 @@ namespace ElroRo.Windows
         }
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            obama();
+            StartDownload();
         }
         string FilePath;
         HttpClientWithProgress download;
@@ -79,7 +79,7 @@ namespace ElroRo.Windows
             download.Dispose();
         }
 
-        async void obama()
+        async void StartDownload()
         {
             FilePath = NLocations.GaltarelStoreTempFolder + "\\" + app.RetailName + ".npkg";
             string DownloadUrl = GaltarelApi.BaseUrl + app.InstallerUrl;
