@@ -19,7 +19,7 @@ namespace ElroRo.Windows
     {
         /// <summary>
         /// Stays null until Window_Loaded assigns it; Export can only be clicked after that, since
-        /// ExportBtn sits inside the hidden Recipte panel.
+        /// ExportBtn sits inside the hidden Receipt panel.
         /// </summary>
         private Root billdetails;
         public NAccount()
@@ -35,18 +35,18 @@ namespace ElroRo.Windows
 
             Amount.Content = billdetails.Amount;
             DatePaid.Content = billdetails.Date;
-            PayementMethod.Content = billdetails.Method;
+            PaymentMethod.Content = billdetails.Method;
             InvoiceNo.Content = billdetails.InvoiceNumber;
 
             // Shown only after every label is filled, which also makes Export clickable for the
             // first time.
-            Recipte.Visibility = Visibility.Visible;
+            Receipt.Visibility = Visibility.Visible;
             loadinganimation.Visibility = Visibility.Hidden;
         }
 
 
 
-        private async void Button_Click(object sender, RoutedEventArgs e)
+        private async void ExportBtn_Click(object sender, RoutedEventArgs e)
         {
             // Disabled first so a second click cannot start another export while this one is
             // awaiting.

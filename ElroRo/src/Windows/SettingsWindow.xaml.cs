@@ -42,13 +42,13 @@ namespace ElroRo.Windows
             MessageBox.Show("Bug Report Sent", "Report Bug", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void Config_Click(object sender, RoutedEventArgs e)
         {
             ConfigView.Visibility = Visibility.Visible;
             ProfileView.Visibility = Visibility.Hidden;
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void Website_Click(object sender, RoutedEventArgs e)
         {
             // The URL is opened by the shell's default handler.
             Process.Start("https://vendor.example/");

@@ -30,11 +30,11 @@ namespace ElroRo.Windows.SettingsPages
             {
                 if (x == false)
                 {
-                    UsernameSelect.Text = "No";
+                    SideLoadSelect.Text = "No";
                 }
                 else
                 {
-                    UsernameSelect.Text = "Yes";
+                    SideLoadSelect.Text = "Yes";
                 }
             }
 
@@ -91,10 +91,10 @@ namespace ElroRo.Windows.SettingsPages
             
         }
 
-        private void UsernameSelect_SelectionChanged_1(object sender, SelectionChangedEventArgs e)
+        private void SideLoadSelect_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // Anything other than "Yes" is saved as "False".
-            if ((UsernameSelect.SelectedItem as ComboBoxItem).Content.ToString() == "Yes")
+            if ((SideLoadSelect.SelectedItem as ComboBoxItem).Content.ToString() == "Yes")
             {
                 Nini.SaveCFG("SideLoad", "True", Statics.SettingsFile);
             }

@@ -9,7 +9,7 @@ namespace ElroRo.Windows.SettingsPages
     /// </summary>
     public partial class ProfileView : UserControl
     {
-        private bool State;
+        private bool LoginSucceeded;
         private string pass;
         private string username;
 
@@ -22,7 +22,7 @@ namespace ElroRo.Windows.SettingsPages
             {
                 Logout.Visibility = Visibility.Visible;
                 LoginView.Visibility = Visibility.Collapsed;
-                justloggedin();
+                ShowProfile();
             } else
             {
                 Logout.Visibility = Visibility.Collapsed;
@@ -33,7 +33,7 @@ namespace ElroRo.Windows.SettingsPages
 
         private void LogoutBtn_Click(object sender, RoutedEventArgs e)
         {
-            // The logout call comes before the session is cleared. After this, justloggedin must
+            // The logout call comes before the session is cleared. After this, ShowProfile must
             // not run, because it reads session.Username.
             ElroRo.Wrapper.NAcSession.LogoutSession();
             Wrapper.NAcSession.IsLoggedIn = false;
@@ -69,14 +69,14 @@ namespace ElroRo.Windows.SettingsPages
             (NSession session, bool loggedIn) = await NAccounts.LoginAsync(username, pass);
             // The returned session is stored even when loggedIn is false.
             ElroRo.Wrapper.NAcSession.session = session;
-            State = loggedIn;
-            if (State)
+            LoginSucceeded = loggedIn;
+            if (LoginSucceeded)
             {
-                // TryAutoLogin finishes before justloggedin reads session.Username and IsActive.
+                // TryAutoLogin finishes before ShowProfile reads session.Username and IsActive.
                 await Wrapper.NAcSession.TryAutoLogin();
                 this.Dispatcher.Invoke(() =>
                 {
-                    justloggedin();
+                    ShowProfile();
                 });
             }
             else
@@ -101,7 +101,7 @@ namespace ElroRo.Windows.SettingsPages
         /// Needs a non-null NAcSession.session. The paid text is green when IsActive and red
         /// otherwise.
         /// </summary>
-        void justloggedin()
+        void ShowProfile()
         {
             Logout.Visibility = Visibility.Visible;
             LoginView.Visibility = Visibility.Collapsed;
