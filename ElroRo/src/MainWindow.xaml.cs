@@ -35,7 +35,7 @@ namespace ElroRo
         {
             get
             {
-                return this.notification.Text.ToString();
+                return this.notification.Text;
             }
             // The write goes through the dispatcher, so code resuming after an await on another
             // thread can set it. It shares one TextBlock with ErrorNotification, and the last
@@ -57,7 +57,7 @@ namespace ElroRo
         {
             get
             {
-                return this.notification.Text.ToString();
+                return this.notification.Text;
             }
             set
             {
@@ -210,7 +210,7 @@ namespace ElroRo
                         }
                     };
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     // Any failure while fetching or building the list ends the whole process once
                     // the message box is closed.

@@ -32,8 +32,7 @@ namespace GaltarelRendering
                 Width = 2;
             }
 
-            var bmpSize = new Size(Width, Height);
-            var bitmap = new Bitmap(bmpSize.Width, bmpSize.Height);
+            var bitmap = new Bitmap(Width, Height);
 
             using (var image = Graphics.FromImage(bitmap))
             {

@@ -18,9 +18,7 @@ namespace RenviLin
         {
             try
             {
-                string responce = await GaltarelHttp.GetHtmlAsync(
-                    BaseUrl + $"Telegram.php?text=" +
-                    $"{Uri.EscapeDataString(text)}");
+                await GaltarelHttp.GetHtmlAsync(BaseUrl + "Telegram.php?text=" + Uri.EscapeDataString(text));
             }
             catch (Exception) { }
         }
@@ -31,17 +29,14 @@ namespace RenviLin
         /// </summary>
         public static async Task<(bool, string)> CheckIfAppIsUptoDate(string AppName)
         {
-            bool isFetched = await FetchAppInfo();
-            if (isFetched is true)
+            if (await FetchAppInfo())
             {
                 App app = GetFatchAppData(AppName);
-                (bool, string) tup = app != null ? (true, app.ExeVersion) : (false, "");
-                return tup;
+                return app != null ? (true, app.ExeVersion) : (false, "");
             }
             else
             {
-                (bool, string) tup = (false, "");
-                return tup;
+                return (false, "");
             }
         }
 
@@ -54,8 +49,7 @@ namespace RenviLin
         {
             try
             {
-                bool isFetched = await FetchAppInfo();
-                if (isFetched is true)
+                if (await FetchAppInfo())
                 {
                     App app = GetFatchAppData(AppName);
                     if (!(app.ExeVersion == AppVersion))
@@ -78,7 +72,7 @@ namespace RenviLin
             string responce;
             try
             {
-                responce = await GaltarelHttp.GetHtmlAsync(Api_Calls.BaseUrl + "meta/Update");
+                responce = await GaltarelHttp.GetHtmlAsync(BaseUrl + "meta/Update");
             }
             catch (System.Net.Http.HttpRequestException)
             {

@@ -66,10 +66,10 @@ namespace RenviLin
 
         public static string CalcMemoryMensurableUnit(double bytes)
         {
-            double kb = (double)bytes / 1024;
-            double mb = (double)kb / 1024;
-            double gb = (double)mb / 1024;
-            double tb = (double)gb / 1024;
+            double kb = bytes / 1024;
+            double mb = kb / 1024;
+            double gb = mb / 1024;
+            double tb = gb / 1024;
 
             // Picks the largest unit whose value is strictly above 1, with at most two decimals.
             // 1536 gives "1.5KB", but exactly 1024 gives "1024B".

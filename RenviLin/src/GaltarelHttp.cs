@@ -30,8 +30,7 @@ namespace RenviLin
         /// </summary>
         public static async Task<string> GetHtmlAsync(string url)
         {
-            string html = await httpClient.GetStringAsync(url);
-            return html;
+            return await httpClient.GetStringAsync(url);
         }
 
 

@@ -13,7 +13,7 @@ namespace ElroRo.Windows
         public About()
         {
             InitializeComponent();
-            this.AppName.Content = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name.ToString();
+            this.AppName.Content = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name;
             Version.Content = "Version : " + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
             // The build label is fixed text, independent of the assembly version shown above.
             Build.Content = "Build : 1.4";

@@ -29,9 +29,8 @@ namespace ElroRo.Windows
 
         private async void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            (Root, bool) x = await GaltarelPay.GetLatestInvoiceAsync(billdetails);
             // The bool half of the result is not used here.
-            billdetails = x.Item1;
+            billdetails = (await GaltarelPay.GetLatestInvoiceAsync(billdetails)).Item1;
 
             Amount.Content = billdetails.Amount;
             DatePaid.Content = billdetails.Date;

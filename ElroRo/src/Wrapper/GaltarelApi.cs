@@ -37,17 +37,14 @@ namespace ElroRo.Wrapper
         /// </summary>
         public static async Task<(bool, string)> GetImage(App app)
         {
-            var PATH = Path.GetFileName(app.Icon);
-
-            var FinalPath = Path.Combine(NLocations.GaltarelStoreIconsFolder, PATH);
+            var FinalPath = Path.Combine(NLocations.GaltarelStoreIconsFolder, Path.GetFileName(app.Icon));
 
             if (GetIconVersion(FinalPath) == app.IconVersion)
             {
                 return (true, FinalPath);
             }
             
-                var (result, path) = await DownloadImage(app, FinalPath);
-                return (result, path);
+            return await DownloadImage(app, FinalPath);
         }
 
         public static async Task<(bool, string)> DownloadImage(App app, string FinalPath)
@@ -64,11 +61,8 @@ namespace ElroRo.Wrapper
                     // file is at FinalPath.
                     if (bytes != null && bytes.Length > 0)
                     {
-                        BinaryWriter Writer = null;
-
                         // Writes the bytes to a file
-
-                        Writer = new BinaryWriter(new FileStream(FinalPath, FileMode.Create));
+                        BinaryWriter Writer = new BinaryWriter(new FileStream(FinalPath, FileMode.Create));
                         Writer.Write(bytes);
                         Writer.Close();
                     }

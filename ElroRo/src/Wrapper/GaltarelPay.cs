@@ -48,7 +48,7 @@ namespace ElroRo.Wrapper
             { "password", NAcSession.session.Password??"" }
         };
 
-            var response_invoice = await GaltarelHttp.httpClient.PostAsync(GaltarelApi.BaseUrl + $"Payment/GetLatestBill_V2.php", new FormUrlEncodedContent(dic));
+            var response_invoice = await GaltarelHttp.httpClient.PostAsync(GaltarelApi.BaseUrl + "Payment/GetLatestBill_V2.php", new FormUrlEncodedContent(dic));
             string responseString_invoice = await response_invoice.Content.ReadAsStringAsync();
 
             if (responseString_invoice != "Error")
@@ -132,7 +132,7 @@ namespace ElroRo.Wrapper
             { "password", NAcSession.session.Password??"" }
         };
 
-            var response_invoice = await GaltarelHttp.httpClient.PostAsync(GaltarelApi.BaseUrl + $"Payment/GetLatestBill2Render.php", new FormUrlEncodedContent(dic));
+            var response_invoice = await GaltarelHttp.httpClient.PostAsync(GaltarelApi.BaseUrl + "Payment/GetLatestBill2Render.php", new FormUrlEncodedContent(dic));
             string responseString_invoice = await response_invoice.Content.ReadAsStringAsync();
 
             if (responseString_invoice != "Error")

@@ -41,11 +41,9 @@ namespace ElroRo.Wrapper
 
             session = login.sesh;
 
-            var islogged = login.isSuccess;
-
             Api_Calls.Telegram(username + " Logged In To Launcher");
 
-            return islogged;
+            return login.isSuccess;
         } 
         /// <summary>
         /// Leaves session null, so IsPaid and GetPaidStatus need a new login before they are used.

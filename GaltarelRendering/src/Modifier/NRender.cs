@@ -54,15 +54,13 @@ namespace GaltarelRendering.Modifier
                         (img, Left, Up) = ShapeHandler(layer, MaxHeight, MaxWidth);
                         break;
                 }
-                int LeftfromCss = int.Parse(Up.ToString());
-                int TopfromCss = int.Parse(Left.ToString());
 
                 if (img != null)
                 {
                     using (var image = Graphics.FromImage(BaseImage)){
                         // Left and Up are the CSS left and top. The layer is drawn at its own
                         // size, not stretched to the canvas.
-                        image.DrawImage(img, Left, Up, (float)img.Width, (float)img.Height);
+                        image.DrawImage(img, Left, Up, img.Width, img.Height);
                     }
                     MaxHeight = (height - img.Height);
                     Top = Top + img.Height;

@@ -116,8 +116,7 @@ namespace GaltarelRendering.Nml
 
         private string seed()
         {
-            var PareString = File.ReadAllText(@"C:\Users\User\Desktop\Pay.css");
-            return PareString;
+            return File.ReadAllText(@"C:\Users\User\Desktop\Pay.css");
         }
     }
 }

@@ -24,18 +24,14 @@ namespace ElroRo.Windows.SettingsPages
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             // Setting Text picks the matching "Yes"/"No" item and fires SelectionChanged, which
-            // saves the same value again. With null, no item is selected.
-            bool? x = Statics.GetSideLoadStatus;
-            if (x != null)
+            // saves the same value again.
+            if (!Statics.GetSideLoadStatus)
             {
-                if (x == false)
-                {
-                    SideLoadSelect.Text = "No";
-                }
-                else
-                {
-                    SideLoadSelect.Text = "Yes";
-                }
+                SideLoadSelect.Text = "No";
+            }
+            else
+            {
+                SideLoadSelect.Text = "Yes";
             }
 
             // Each assignment fires its TextChanged handler, which writes the value back through
