@@ -1,4 +1,4 @@
 using Xunit;
 
-// The jobs share static state (settings, the session) and files, so tests run one at a time.
+// The tests share static state (settings, the session) and files, so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]

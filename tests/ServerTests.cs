@@ -18,7 +18,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The jobs that talk to the server, against the stand-in that test.sh starts and names in
+    /// The calls that talk to the server, against the stand-in that test.sh starts and names in
     /// FENRELIN_SERVER.
     /// </summary>
     public class ServerTests

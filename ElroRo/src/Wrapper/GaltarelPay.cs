@@ -152,8 +152,8 @@ namespace ElroRo.Wrapper
 
             // Each property name becomes a placeholder, for example a -> [a]. Both a and c carry
             // the invoice number.
-            var _html = DoTemplate(new { a = billdetails.InvoiceNumber, b = $@"{Directory.GetCurrentDirectory()}\Resources\galtarel.png", d = $@"{Directory.GetCurrentDirectory()}\Resources\Cross.png", c = billdetails.InvoiceNumber, e = billdetails.Date, f = billdetails.Ref, g = billdetails.Method, h = NAcSession.session.Username, i = billdetails.Tin, j = billdetails.Total }, source);
-            Bitmap ss;
+            var html = DoTemplate(new { a = billdetails.InvoiceNumber, b = $@"{Directory.GetCurrentDirectory()}\Resources\galtarel.png", d = $@"{Directory.GetCurrentDirectory()}\Resources\Cross.png", c = billdetails.InvoiceNumber, e = billdetails.Date, f = billdetails.Ref, g = billdetails.Method, h = NAcSession.session.Username, i = billdetails.Tin, j = billdetails.Total }, source);
+            Bitmap screenshot;
 
             // The browser profile lives in the store temp folder.
             string[] Args = new string[] { 
@@ -182,11 +182,11 @@ namespace ElroRo.Wrapper
                     Width = 1414
                 });
 
-                await page.SetContentAsync(_html);
+                await page.SetContentAsync(html);
                 // With the background omitted, the page is transparent wherever it paints nothing,
                 // so BG.jpg shows through after compositing.
                 var opts = new ScreenshotOptions() { OmitBackground = true, Type = ScreenshotType.Png};
-                ss = (Bitmap)System.Drawing.Image.FromStream(await page.ScreenshotStreamAsync(opts));
+                screenshot = (Bitmap)System.Drawing.Image.FromStream(await page.ScreenshotStreamAsync(opts));
             }
 
             var codecInfo = Base.GetEncoder(ImageFormat.Jpeg);
@@ -203,11 +203,11 @@ namespace ElroRo.Wrapper
                 // BG.jpg is drawn first so the screenshot lands on top. It is read from the store
                 // folder, unlike the images in the template.
                 g.DrawImage(System.Drawing.Image.FromFile(Path.Combine(NLocations.GaltarelStorefolder, "Resources", "BG.jpg")), new Point(0, 0));
-                g.DrawImage(ss, new Point(0, 0));
+                g.DrawImage(screenshot, new Point(0, 0));
             }
 
             newBitmapWithCorrectSize.Save(SavePath, codecInfo, encoderParameters);
-            ss.Dispose();
+            screenshot.Dispose();
             newBitmapWithCorrectSize.Dispose();
             System.Diagnostics.Process.Start(NLocations.GaltarelStoreReceipt);
         }
@@ -216,9 +216,9 @@ namespace ElroRo.Wrapper
         /// Replaces every occurrence of each [name] in property order. Non-string values become
         /// empty. For example, with a = "INV-7", "[a]" becomes "INV-7".
         /// </summary>
-        private static string DoTemplate(object values, string _html)
+        private static string DoTemplate(object values, string html)
         {
-            string temp = _html;
+            string temp = html;
             foreach (var p in values.GetType().GetProperties())
             {
                 temp = temp.Replace(@"[" + p.Name + "]", p.GetValue(values, null) as string ?? string.Empty);

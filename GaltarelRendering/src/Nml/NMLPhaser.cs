@@ -58,7 +58,7 @@ namespace GaltarelRendering.Nml
                         // The digits of the first argument give a position among all style rules,
                         // counting the base rule as 0. A position past the end makes ElementAt
                         // throw.
-                        var DRAWBOX = line[1].Replace(")", "").Replace("\r", "").Split(',');
+                        var boxArgs = line[1].Replace(")", "").Replace("\r", "").Split(',');
                         var layer1 = new Layers
                         {
                             LayerNo = number,
@@ -68,7 +68,7 @@ namespace GaltarelRendering.Nml
                                 ShapeType = Enums.ShapeType.Cube,
                                 CubeLayer = new CubeBox()
                                 {
-                                    CubeCss = data.Css.StyleRules.ElementAt(DRAWBOX[0].IntCleaner()) as StyleRule
+                                    CubeCss = data.Css.StyleRules.ElementAt(boxArgs[0].IntCleaner()) as StyleRule
                                 }
                             }
                         };
@@ -78,15 +78,15 @@ namespace GaltarelRendering.Nml
                     case "DRAWTXT":
                         // The text ends at the first comma, and line[1] stops at a second '(', so
                         // the drawn text cannot contain ',' or '('. Any ')' is removed from it.
-                        var DRawtxt = line[1].Replace(")", "").Replace("\r", "").Split(',');
+                        var textArgs = line[1].Replace(")", "").Replace("\r", "").Split(',');
                         var layer2 = new Layers
                         {
                             LayerNo = number,
                             LayerType = Enums.LayerType.Text,
                             TextLayer = new TextBox
                             {
-                                Text2Draw = DRawtxt[0],
-                                TextCss = data.Css.StyleRules.ElementAt(DRawtxt[1].IntCleaner()) as StyleRule
+                                Text2Draw = textArgs[0],
+                                TextCss = data.Css.StyleRules.ElementAt(textArgs[1].IntCleaner()) as StyleRule
                             }
                         };
                         number++;
@@ -94,15 +94,15 @@ namespace GaltarelRendering.Nml
                         break;
                     case "DRAWIMG":
                         // The path is stored as written and is only opened at render time.
-                        var DRawimg = line[1].Replace(")", "").Replace("\r", "").Split(',');//Replace is for methodfixing
+                        var imageArgs = line[1].Replace(")", "").Replace("\r", "").Split(',');//Replace is for methodfixing
                         var layer = new Layers
                         {
                             LayerNo = number,
                             LayerType = Enums.LayerType.Image,
                             ImageLayer = new ImageLayer
                             {
-                                 ImagePath = DRawimg[0],
-                                 ImageCss = data.Css.StyleRules.ElementAt(DRawimg[1].IntCleaner()) as StyleRule,
+                                 ImagePath = imageArgs[0],
+                                 ImageCss = data.Css.StyleRules.ElementAt(imageArgs[1].IntCleaner()) as StyleRule,
                             }
 
                         };
